@@ -12,8 +12,8 @@ namespace BlobExplorer
         private StorageAccountInfo storageInfo;
 
         /// <summary>
-        /// The dialog never edits the account info; it is only exposed through StorageInfo so the
-        /// window can bind to it.
+        /// The account name and key boxes edit the account info through StorageInfo, which the
+        /// window reads back once the dialog is confirmed.
         /// </summary>
         public Connect(StorageAccountInfo info)
         {

@@ -137,6 +137,7 @@ namespace BlobExplorer
             this.CommandBindings.Add(new CommandBinding(Commands.About, OnAbout));
             this.CommandBindings.Add(new CommandBinding(Commands.CopyUri, OnCopyUri));
             this.CommandBindings.Add(new CommandBinding(Commands.ViewMetadata, OnViewMetadata));
+            this.CommandBindings.Add(new CommandBinding(Commands.Exit, OnExit));
 
             details.DragEnter += new DragEventHandler(details_DragEnter);
             details.MouseDoubleClick += new MouseButtonEventHandler(details_MouseDoubleClick);
@@ -291,6 +292,11 @@ namespace BlobExplorer
         private void OnRefresh(object sender, ExecutedRoutedEventArgs e)
         {
             PopulateContainers();
+        }
+
+        private void OnExit(object sender, ExecutedRoutedEventArgs e)
+        {
+            this.Close();
         }
 
         private void OnAbout(object sender, ExecutedRoutedEventArgs e)
