@@ -34,6 +34,9 @@ namespace BlobExplorer
         private List<string> uploadNames = new List<string>();
         private List<string> downloadNames = new List<string>();
 
+        // Counts the blob listings started, so that only the latest one fills the list.
+        private int blobListings;
+
         private string standardTitle = "Azure Blob Storage Explorer";
 
         /// <summary>
@@ -266,7 +269,7 @@ namespace BlobExplorer
             {
                 BlobContainer container = (BlobContainer)contents.SelectedItem;
                 // The file is created before the download starts and closed by the worker once
-                // GetBlob returns.
+                // GetBlob returns or throws.
                 FileStream fs = File.Create(fileDlg.FileName);
                 BlobContents blob = new BlobContents(fs);
                 AddDownload(prop.Name);
@@ -275,15 +278,28 @@ namespace BlobExplorer
                 // finishes.
                 Action asyncAct = new Action(delegate()
                 {
-                    container.GetBlob(prop.Name, blob, false);
-                    RemoveDownload(prop.Name);
-                    fs.Close();
+                    try
+                    {
+                        container.GetBlob(prop.Name, blob, false);
+                    }
+                    finally
+                    {
+                        RemoveDownload(prop.Name);
+                        fs.Close();
+                    }
                 });
                 asyncAct.BeginInvoke(delegate(IAsyncResult ar)
                 {
                     // EndInvoke rethrows any exception from the worker here, on the thread-pool
-                    // callback.
-                    asyncAct.EndInvoke(ar);
+                    // callback, where it is caught so that it does not end the program.
+                    try
+                    {
+                        asyncAct.EndInvoke(ar);
+                    }
+                    catch (Exception)
+                    {
+                        syncCtx.Post(delegate(object o) { MessageBox.Show(string.Format("Download failed: {0}", prop.Name)); }, null);
+                    }
                     return;
                 }, null);
             }
@@ -326,6 +342,7 @@ namespace BlobExplorer
         {
             // Cleared at once so the old container's blobs vanish while the listing is in flight.
             Blobs.Clear();
+            int listing = ++blobListings;
             if (Connected && contents.SelectedItem != null)
             {
                 BlobContainer container = (BlobContainer)contents.SelectedItem;
@@ -338,10 +355,23 @@ namespace BlobExplorer
 
                 asyncAct.BeginInvoke(delegate(IAsyncResult ar)
                 {
-                    asyncAct.EndInvoke(ar);
-                    // Blobs is bound to the ListView, so items are added on the UI thread only.
+                    try
+                    {
+                        asyncAct.EndInvoke(ar);
+                    }
+                    catch (Exception)
+                    {
+                        syncCtx.Post(delegate(object o) { MessageBox.Show(string.Format("Listing failed: {0}", container.ContainerName)); }, null);
+                        return;
+                    }
+                    // Blobs is bound to the ListView, so items are added on the UI thread only, and
+                    // only while no later listing has started.
                     syncCtx.Post(new SendOrPostCallback(delegate(object cb)
                     {
+                        if (listing != blobListings)
+                        {
+                            return;
+                        }
                         foreach (object b in items)
                         {
                             BlobProperties p = b as BlobProperties;
@@ -373,8 +403,9 @@ namespace BlobExplorer
         }
 
         /// <summary>
-        /// The file is opened here on the UI thread and uploaded on the thread pool; CreateBlob's
-        /// true argument asks it to overwrite an existing blob of the same name.
+        /// The file is opened here on the UI thread, uploaded on the thread pool and closed once the
+        /// upload ends; CreateBlob's true argument asks it to overwrite an existing blob of the same
+        /// name.
         /// </summary>
         private void AddBlob(string selectedBlobName, string fileName, System.Collections.Specialized.NameValueCollection metadata)
         {
@@ -384,7 +415,8 @@ namespace BlobExplorer
             BlobProperties props = new BlobProperties(blobName);
             props.ContentType = GetContentType(Path.GetExtension(fileName));
             props.Metadata = metadata;
-            BlobContents blob = new BlobContents(info.OpenRead());
+            FileStream fs = info.OpenRead();
+            BlobContents blob = new BlobContents(fs);
             BlobProperties prop = null;
 
             Action asyncAct = new Action(delegate()
@@ -394,9 +426,24 @@ namespace BlobExplorer
             });
             AsyncCallback cb = new AsyncCallback(delegate(IAsyncResult ar)
             {
-                asyncAct.EndInvoke(ar);
+                fs.Close();
+                try
+                {
+                    asyncAct.EndInvoke(ar);
+                }
+                catch (Exception)
+                {
+                    RemoveUpload(blobName);
+                    syncCtx.Post(delegate(object o) { MessageBox.Show(string.Format("Upload failed: {0}", blobName)); }, null);
+                    return;
+                }
                 SendOrPostCallback callback = new SendOrPostCallback(delegate(object o)
                 {
+                    // The blob is listed only while its container is still selected.
+                    if (contents.SelectedItem != container)
+                    {
+                        return;
+                    }
                     // After upload, any listed entry with the same name is replaced by the fresh
                     // properties, so one blob never shows twice.
                     var v = Blobs.Where(delegate(BlobProperties y)
@@ -427,19 +474,21 @@ namespace BlobExplorer
             string contentType = "application/unknown";
             try
             {
-                RegistryKey reg = Registry.ClassesRoot.OpenSubKey(extension, false);
-                if (reg != null && reg.GetValue("Content Type") != null)
+                using (RegistryKey reg = Registry.ClassesRoot.OpenSubKey(extension, false))
                 {
-                    contentType = reg.GetValue("Content Type").ToString();
-                }
-                else
-                {
-                    // ".xap" is mapped by hand when the registry has no entry.
-                    switch (extension)
+                    if (reg != null && reg.GetValue("Content Type") != null)
                     {
-                        case ".xap":
-                            contentType = "application/x-silverlight-app";
-                            break;
+                        contentType = reg.GetValue("Content Type").ToString();
+                    }
+                    else
+                    {
+                        // ".xap" is mapped by hand when the registry has no entry.
+                        switch (extension)
+                        {
+                            case ".xap":
+                                contentType = "application/x-silverlight-app";
+                                break;
+                        }
                     }
                 }
                 return contentType;
