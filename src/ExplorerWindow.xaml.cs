@@ -6,7 +6,6 @@ using System.Diagnostics;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media.Animation;
@@ -494,7 +493,7 @@ namespace BlobExplorer
                 return contentType;
             }
             // Permissions failure is expected when running as partial trust in the browser. Use default values
-            catch (System.Security.SecurityException e)
+            catch (System.Security.SecurityException)
             {
             }
             // Reached only when registry access threw; a small fixed table stands in.
