@@ -30,8 +30,7 @@ namespace BlobExplorer
 
                 // A relative URI resolves against the application's base, so both images must ship
                 // beside the XAML.
-                BitmapImage img = new BitmapImage(new Uri(uriString, UriKind.Relative));
-                return img;
+                return new BitmapImage(new Uri(uriString, UriKind.Relative));
             }
             return null;
         }

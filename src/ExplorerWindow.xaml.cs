@@ -299,7 +299,6 @@ namespace BlobExplorer
                     {
                         syncCtx.Post(delegate(object o) { MessageBox.Show(string.Format("Download failed: {0}", prop.Name)); }, null);
                     }
-                    return;
                 }, null);
             }
         }
@@ -395,9 +394,7 @@ namespace BlobExplorer
             bool? result = dlg.ShowDialog();
             if (result.HasValue && result.Value == true)
             {
-                string selectedBlobName = dlg.BlobName;
-                string fileName = dlg.File;
-                AddBlob(selectedBlobName, fileName, dlg.Metadata);
+                AddBlob(dlg.BlobName, dlg.File, dlg.Metadata);
             }
         }
 
@@ -406,9 +403,8 @@ namespace BlobExplorer
         /// upload ends; CreateBlob's true argument asks it to overwrite an existing blob of the same
         /// name.
         /// </summary>
-        private void AddBlob(string selectedBlobName, string fileName, System.Collections.Specialized.NameValueCollection metadata)
+        private void AddBlob(string blobName, string fileName, System.Collections.Specialized.NameValueCollection metadata)
         {
-            string blobName = selectedBlobName;
             BlobContainer container = (BlobContainer)contents.SelectedItem;
             FileInfo info = new FileInfo(fileName);
             BlobProperties props = new BlobProperties(blobName);
