@@ -441,13 +441,13 @@ namespace BlobExplorer
                     }
                     // After upload, any listed entry with the same name is replaced by the fresh
                     // properties, so one blob never shows twice.
-                    var v = Blobs.Where(delegate(BlobProperties y)
+                    var sameName = Blobs.Where(delegate(BlobProperties y)
                     {
                         return prop.Name == y.Name;
                     });
-                    if (v.Count() == 1)
+                    if (sameName.Count() == 1)
                     {
-                        BlobProperties y = v.First();
+                        BlobProperties y = sameName.First();
                         Blobs.Remove(y);
                     }
                     Blobs.Add(prop);
